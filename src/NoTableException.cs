@@ -1,0 +1,7 @@
+using System;
+
+namespace valvivex {
+	public class NoTableException : Exception {
+		public NoTableException(String str) : base(str) { }
+	}
+}
