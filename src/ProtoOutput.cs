@@ -127,8 +127,7 @@ namespace valvivex{
 			WriteVarUint((field << 3) | ((uint)WireType.String));
 			uint lDataSize = 0;
 			for (int i = 0; i < l; i++) {
-				long v = value[i];
-				lDataSize += SizeCalculator.ComputeRawVarint64Size(v);
+				lDataSize += SizeCalculator.ComputeRawVarint64Size(value[i]);
 			}
 			WriteVarUint(lDataSize);
 			for (int i = 0; i < l; i++) {
@@ -271,7 +270,7 @@ namespace valvivex{
 			WriteVarUint((field << 3) | ((uint)WireType.String));
 			int lDataPos = ioBuffer.Count;
 
-			for (int i = 0, m = l; i < m; i++) {
+			for (int i = 0; i < l; i++) {
 				var data = encoding.GetBytes(value[i]);
 				WriteVarUint((uint)data.Length);
 				ioBuffer.AddRange(data);
@@ -307,8 +306,7 @@ namespace valvivex{
 			WriteVarUint((uint)l);
 			
 			for (int i = 0; i < l; i++) {
-				bool v = value[i];
-				ioBuffer.Add((v ? (byte)1 : (byte)0));
+				ioBuffer.Add(value[i] ? (byte)1 : (byte)0);
 			}
 		}
 		
@@ -337,7 +335,7 @@ namespace valvivex{
 			WriteVarUint((field << 3) | ((uint)WireType.String));
 			int lDataPos = ioBuffer.Count;
 			
-			for (int i = 0, m = l; i < m; i++) {
+			for (int i = 0; i < l; i++) {
 				Write(field, value[i], false);
 			}
 			
@@ -348,9 +346,8 @@ namespace valvivex{
 			while (true) {
 				ioBuffer.Insert(index, (byte)((value & 127) | 128));
 				index++;
-				uint k = value >> 7;
-				value = k;
-				if(k == 0) {
+				value >>= 7;
+				if(value == 0) {
 					break;
 				}
 			}
@@ -359,9 +356,8 @@ namespace valvivex{
 		private void WriteVarUint(uint value) {
 			while (true) {
 				ioBuffer.Add((byte)((value & 127) | 128));
-				uint k = value >> 7;
-				value = k;
-				if(k == 0) {
+				value >>= 7;
+				if(value == 0) {
 					break;
 				}
 			}
@@ -376,13 +372,10 @@ namespace valvivex{
 			ioBuffer.AddRange(NEGATIVE_VAR_INT_SUFFIX);
 		}
 		private void WriteVarUlong(ulong value) {
-			int code = 0;
 			while (true) {
 				ioBuffer.Add((byte)((value & 127L) | 128L));
-				code++;
-				ulong k = value >> 7;
-				value = k;
-				if(k == 0) {
+				value >>= 7;
+				if(value == 0) {
 					break;
 				}
 			}
@@ -424,8 +417,7 @@ namespace valvivex{
 			return (ulong)((value << 1) ^ (value >> 63));
 		}
 		public void Write(uint field, TimeSpan duration) {
-			var ms = (long) duration.TotalMilliseconds;
-			Write(field, ms);
+			Write(field, (long)duration.TotalMilliseconds);
 		}
 	}
 }
