@@ -75,7 +75,7 @@ namespace valvivex{
 			if (value == null || value.Length == 0) return;
 			for (int i = 0, l = value.Length; i < l; i++)
 				Write(field, value[i]);
-} 
+		}
 		public void WriteZ(uint field, int value) {
 			WriteVarUint((field << 3));
 			WriteVarUint(Zig(value));
@@ -84,7 +84,7 @@ namespace valvivex{
 			if (value == null || value.Length == 0) return;
 			for (int i = 0, l = value.Length; i < l; i++)
 				WriteZ(field, value[i]);
-} 
+		}
 		public void Write(uint field, uint value) {
 			WriteVarUint((field << 3));
 			WriteVarUint(value);
@@ -93,7 +93,7 @@ namespace valvivex{
 			if (value == null || value.Length == 0) return;
 			for (int i = 0, l = value.Length; i < l; i++)
 				Write(field, value[i]);
-} 
+		}
 		public void WritePacked(uint field, IList<uint> value) {
 			if (value == null) return;
 			int l;
@@ -119,7 +119,7 @@ namespace valvivex{
 			if (value == null || value.Length == 0) return;
 			for (int i = 0, l = value.Length; i < l; i++)
 				Write(field, value[i]);
-} 
+		}
 		public void WritePacked(uint field, IList<long> value) {
 			if (value == null) return;
 			int l;
@@ -186,7 +186,7 @@ namespace valvivex{
 			if (value == null || value.Length == 0) return;
 			for (int i = 0, l = value.Length; i < l; i++)
 				Write(field, value[i]);
-} 
+		}
 		public void WritePacked(uint field, IList<ulong> value) {
 			if (value == null) return;
 			int l;
@@ -210,7 +210,7 @@ namespace valvivex{
 			if (value == null || value.Length == 0) return;
 			for (int i = 0, l = value.Length; i < l; i++)
 				Write(field, value[i]);
-} 
+		}
 		public void WritePacked(uint field, IList<float> value) {
 			if (value == null) return;
 			int l;
@@ -231,7 +231,7 @@ namespace valvivex{
 			if (value == null || value.Length == 0) return;
 			for (int i = 0, l = value.Length; i < l; i++)
 				Write(field, value[i]);
-} 
+		}
 		public void WritePacked(uint field, IList<double> value) {
 			if (value == null) return;
 			int l;
@@ -262,7 +262,7 @@ namespace valvivex{
 				if ((v = value[i]) == null) continue;
 				Write(field, v);
 			}
-}
+		}
 		public void WritePacked(uint field, IList<string> value) {
 			if (value == null) return;
 			int l;
@@ -326,7 +326,7 @@ namespace valvivex{
 			if (value == null || value.Length == 0) return;
 			for (int i = 0, l = value.Length; i < l; i++)
 				Write(field, value[i], true);
-} 
+		}
 		public void WritePacked<T>(uint field, IList<T> value) where T : ProtoItem {
 			if (value == null) return;
 			int l;
