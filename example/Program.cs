@@ -16,13 +16,13 @@ namespace valvivex.Example {
 			output.Write(3, Mentor);
 			output.WritePackedZ(4, Scores);
 		}
-		protected override void ReadKey(int _k, ProtoInput _input) {
-			switch (_k) {
-				case 1: Level = _input.ReadInt32(); break;
-				case 2: Name = _input.ReadString(); break;
-				case 3: Mentor = _input.ReadItem<Player>(); break;
-				case 4: Scores = _input.ReadPacked(_input.ReadZInt32); break;
-				default: _input.SkipField(); break;
+		protected override void ReadKey(int field, ProtoInput input) {
+			switch (field) {
+				case 1: Level = input.ReadInt32(); break;
+				case 2: Name = input.ReadString(); break;
+				case 3: Mentor = input.ReadItem<Player>(); break;
+				case 4: Scores = input.ReadPacked(input.ReadZInt32); break;
+				default: input.SkipField(); break;
 			}
 		}
 		public override string ToString() {
@@ -37,9 +37,9 @@ namespace valvivex.Example {
 		public override void Write(ProtoOutput output) {
 			output.Write(1, Title);
 		}
-		protected override void ReadKey(int _k, ProtoInput _input) {
-			if (_k == 1) Title = _input.ReadString();
-			else _input.SkipField();
+		protected override void ReadKey(int field, ProtoInput input) {
+			if (field == 1) Title = input.ReadString();
+			else input.SkipField();
 		}
 	}
 	

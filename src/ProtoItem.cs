@@ -3,7 +3,7 @@ using System.IO;
 
 namespace valvivex{
 	public abstract class ProtoItem {
-		protected abstract void ReadKey(int _k, ProtoInput _input);
+		protected abstract void ReadKey(int field, ProtoInput input);
 		public abstract void Write(ProtoOutput output);
 		
 		public virtual void Read(ProtoInput input) {

@@ -12,11 +12,11 @@ namespace valvivex.Tests {
 			output.Write(1, X);
 			output.Write(2, Y);
 		}
-		protected override void ReadKey(int _k, ProtoInput _input) {
-			switch (_k) {
-				case 1: X = _input.ReadInt32(); break;
-				case 2: Y = _input.ReadInt32(); break;
-				default: _input.SkipField(); break;
+		protected override void ReadKey(int field, ProtoInput input) {
+			switch (field) {
+				case 1: X = input.ReadInt32(); break;
+				case 2: Y = input.ReadInt32(); break;
+				default: input.SkipField(); break;
 			}
 		}
 	}
@@ -28,9 +28,9 @@ namespace valvivex.Tests {
 		public override void Write(ProtoOutput output) {
 			output.Write(1, Name);
 		}
-		protected override void ReadKey(int _k, ProtoInput _input) {
-			if (_k == 1) Name = _input.ReadString();
-			else _input.SkipField();
+		protected override void ReadKey(int field, ProtoInput input) {
+			if (field == 1) Name = input.ReadString();
+			else input.SkipField();
 		}
 	}
 	
@@ -96,38 +96,38 @@ namespace valvivex.Tests {
 			output.WritePacked(28, PackedTexts);
 			output.WritePacked(29, PackedPoints);
 		}
-		protected override void ReadKey(int _k, ProtoInput _input) {
-			switch (_k) {
-				case 1: Int = _input.ReadInt32(); break;
-				case 2: UInt = _input.ReadUInt32(); break;
-				case 3: Long = _input.ReadInt64(); break;
-				case 4: ULong = _input.ReadUInt64(); break;
-				case 5: ZInt = _input.ReadZInt32(); break;
-				case 6: ZLong = _input.ReadZInt64(); break;
-				case 7: Float = _input.ReadFloat(); break;
-				case 8: Double = _input.ReadDouble(); break;
-				case 9: Bool = _input.ReadBool(); break;
-				case 10: Text = _input.ReadString(); break;
-				case 11: Data = _input.ReadBytes(); break;
-				case 12: Span = _input.ReadTimeSpan(); break;
-				case 13: Nested = _input.ReadItem<Point>(); break;
-				case 14: Db = _input.ReadItem<SampleDb>(); break;
-				case 15: Ints.Add(_input.ReadInt32()); break;
-				case 16: ZLongs.Add(_input.ReadZInt64()); break;
-				case 17: Texts.Add(_input.ReadString()); break;
-				case 18: Points.Add(_input.ReadItem<Point>()); break;
-				case 19: PackedInts = _input.ReadPacked(_input.ReadInt32); break;
-				case 20: PackedUInts = _input.ReadPacked(_input.ReadUInt32); break;
-				case 21: PackedLongs = _input.ReadPacked(_input.ReadInt64); break;
-				case 22: PackedULongs = _input.ReadPacked(_input.ReadUInt64); break;
-				case 23: PackedZInts = _input.ReadPacked(_input.ReadZInt32); break;
-				case 24: PackedZLongs = _input.ReadPacked(_input.ReadZInt64); break;
-				case 25: PackedFloats = _input.ReadPacked(_input.ReadFloat); break;
-				case 26: PackedDoubles = _input.ReadPacked(_input.ReadDouble); break;
-				case 27: PackedBools = _input.ReadPacked(_input.ReadBool); break;
-				case 28: PackedTexts = _input.ReadPacked(_input.ReadString); break;
-				case 29: PackedPoints = _input.ReadPacked(_input.ReadItem<Point>); break;
-				default: _input.SkipField(); break;
+		protected override void ReadKey(int field, ProtoInput input) {
+			switch (field) {
+				case 1: Int = input.ReadInt32(); break;
+				case 2: UInt = input.ReadUInt32(); break;
+				case 3: Long = input.ReadInt64(); break;
+				case 4: ULong = input.ReadUInt64(); break;
+				case 5: ZInt = input.ReadZInt32(); break;
+				case 6: ZLong = input.ReadZInt64(); break;
+				case 7: Float = input.ReadFloat(); break;
+				case 8: Double = input.ReadDouble(); break;
+				case 9: Bool = input.ReadBool(); break;
+				case 10: Text = input.ReadString(); break;
+				case 11: Data = input.ReadBytes(); break;
+				case 12: Span = input.ReadTimeSpan(); break;
+				case 13: Nested = input.ReadItem<Point>(); break;
+				case 14: Db = input.ReadItem<SampleDb>(); break;
+				case 15: Ints.Add(input.ReadInt32()); break;
+				case 16: ZLongs.Add(input.ReadZInt64()); break;
+				case 17: Texts.Add(input.ReadString()); break;
+				case 18: Points.Add(input.ReadItem<Point>()); break;
+				case 19: PackedInts = input.ReadPacked(input.ReadInt32); break;
+				case 20: PackedUInts = input.ReadPacked(input.ReadUInt32); break;
+				case 21: PackedLongs = input.ReadPacked(input.ReadInt64); break;
+				case 22: PackedULongs = input.ReadPacked(input.ReadUInt64); break;
+				case 23: PackedZInts = input.ReadPacked(input.ReadZInt32); break;
+				case 24: PackedZLongs = input.ReadPacked(input.ReadZInt64); break;
+				case 25: PackedFloats = input.ReadPacked(input.ReadFloat); break;
+				case 26: PackedDoubles = input.ReadPacked(input.ReadDouble); break;
+				case 27: PackedBools = input.ReadPacked(input.ReadBool); break;
+				case 28: PackedTexts = input.ReadPacked(input.ReadString); break;
+				case 29: PackedPoints = input.ReadPacked(input.ReadItem<Point>); break;
+				default: input.SkipField(); break;
 			}
 		}
 	}
