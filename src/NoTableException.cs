@@ -2,6 +2,6 @@ using System;
 
 namespace valvivex {
 	public class NoTableException : Exception {
-		public NoTableException(String str) : base(str) { }
+		public NoTableException(String message) : base(message) { }
 	}
 }
